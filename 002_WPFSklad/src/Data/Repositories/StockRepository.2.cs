@@ -1,0 +1,284 @@
+using Microsoft.EntityFrameworkCore;
+using WPFSklad.Models;
+
+namespace WPFSklad.Data.Repositories;
+
+public class StockRepository
+{
+    private readonly IDbContextFactory<AppDbContext> _factory;
+
+    public StockRepository(IDbContextFactory<AppDbContext> factory) => _factory = factory;
+
+    public StockLotView? FindLot(int companyId, int itemId, string lotNumber)
+    {
+        if (string.IsNullOrWhiteSpace(lotNumber)) return null;
+        using var ctx = _factory.CreateDbContext();
+        var lot = ctx.StockLots
+            .AsNoTracking()
+            .Where(l => l.CompanyId == companyId && l.ItemId == itemId)
+            .Select(l => new
+            {
+                l.Id,
+                l.ItemId,
+                l.SupplierId,
+                l.LotNumber,
+                l.UnitPrice,
+                l.PacksCount,
+                l.ItemsPerPack,
+                l.RemainingQty,
+                l.EntryDate,
+                l.ExpiryDate
+            })
+            .ToList()
+            .FirstOrDefault(l =>
+                string.Equals(l.LotNumber, lotNumber.Trim(), StringComparison.OrdinalIgnoreCase));
+        if (lot == null) return null;
+        var supplierName = ctx.Partners
+            .AsNoTracking()
+            .Where(p => p.Id == lot.SupplierId)
+            .Select(p => p.Name)
+            .FirstOrDefault() ?? "";
+        return new StockLotView
+        {
+            Id = lot.Id,
+            ItemId = lot.ItemId,
+            SupplierId = lot.SupplierId,
+            SupplierName = supplierName,
+            LotNumber = lot.LotNumber,
+            UnitPrice = lot.UnitPrice,
+            PacksCount = lot.PacksCount,
+            ItemsPerPack = lot.ItemsPerPack,
+            RemainingQty = lot.RemainingQty,
+            EntryDate = lot.EntryDate,
+            ExpiryDate = lot.ExpiryDate
+        };
+    }
+
+    public StockEntryResult AddEntry(int companyId, int userId, StockEntryRequest req)
+    {
+        using var ctx = _factory.CreateDbContext();
+        using var tx = ctx.Database.BeginTransaction();
+
+        string lotKey = req.LotNumber.Trim();
+        var existing = ctx.StockLots
+            .Where(l => l.CompanyId == companyId && l.ItemId == req.ItemId)
+            .ToList()
+            .FirstOrDefault(l => string.Equals(l.LotNumber, lotKey, StringComparison.OrdinalIgnoreCase));
+        decimal totalQty = (decimal)req.PacksCount * req.ItemsPerPack;
+        int lotId;
+
+        if (existing != null)
+        {
+            var lot = ctx.StockLots.First(l => l.Id == existing.Id);
+            lot.PacksCount += req.PacksCount;
+            lot.RemainingQty += totalQty;
+            lot.SupplierId = req.SupplierId;
+            lot.ExpiryDate = req.ExpiryDate;
+            lotId = lot.Id;
+        }
+        else
+        {
+            var lot = new StockLot
+            {
+                CompanyId = companyId,
+                ItemId = req.ItemId,
+                SupplierId = req.SupplierId,
+                LotNumber = req.LotNumber.Trim(),
+                UnitPrice = req.UnitPrice,
+                PacksCount = req.PacksCount,
+                ItemsPerPack = req.ItemsPerPack,
+                RemainingQty = totalQty,
+                ExpiryDate = req.ExpiryDate
+            };
+            ctx.StockLots.Add(lot);
+            ctx.SaveChanges();
+            lotId = lot.Id;
+        }
+
+        int year = DateTime.Now.Year;
+        DateTime yearStart = new DateTime(year, 1, 1);
+        DateTime yearEnd = yearStart.AddYears(1);
+        int next = ctx.StockMovements.Count(m =>
+            m.CompanyId == companyId && m.MovementType == StockMovementType.In
+            && m.MovedAt >= yearStart && m.MovedAt < yearEnd) + 1;
+        string docNo = $"СР/{year}/{next:D5}";
+
+        var movement = new StockMovement
+        {
+            CompanyId = companyId,
+            LotId = lotId,
+            MovementType = StockMovementType.In,
+            Qty = totalQty,
+            DocNo = docNo,
+            PartnerId = req.SupplierId,
+            UserId = userId,
+            MovedAt = DateTime.Now,
+            Notes = string.IsNullOrWhiteSpace(req.Notes) ? "Заприходяване" : req.Notes
+        };
+        ctx.StockMovements.Add(movement);
+        ctx.SaveChanges();
+
+        tx.Commit();
+        return new StockEntryResult { LotId = lotId, MovementId = movement.Id, DocNo = docNo };
+    }
+
+    public StockOutResult AddOut(int companyId, int userId, StockOutRequest req)
+    {
+        if (req.Qty <= 0) throw new InvalidOperationException("Количеството трябва да е по-голямо от 0");
+
+        using var ctx = _factory.CreateDbContext();
+        using var tx = ctx.Database.BeginTransaction();
+
+        var lot = ctx.StockLots.FirstOrDefault(l => l.Id == req.LotId && l.CompanyId == companyId)
+                  ?? throw new InvalidOperationException("Партидата не е намерена");
+
+        if (req.Qty > lot.RemainingQty)
+            throw new InvalidOperationException($"Недостатъчно количество. Налично: {lot.RemainingQty}");
+
+        lot.RemainingQty -= req.Qty;
+
+        string docNo;
+        if (!string.IsNullOrWhiteSpace(req.DocNo))
+        {
+            docNo = req.DocNo.Trim();
+        }
+        else
+        {
+            int year = DateTime.Now.Year;
+            DateTime yearStart = new DateTime(year, 1, 1);
+            DateTime yearEnd = yearStart.AddYears(1);
+            int next = ctx.StockMovements.Count(m =>
+                m.CompanyId == companyId && m.MovementType == StockMovementType.Out
+                && m.MovedAt >= yearStart && m.MovedAt < yearEnd) + 1;
+            docNo = $"ЕБ/{year}/{next:D5}";
+        }
+
+        var movement = new StockMovement
+        {
+            CompanyId = companyId,
+            LotId = req.LotId,
+            MovementType = StockMovementType.Out,
+            Qty = req.Qty,
+            DocNo = docNo,
+            RecipientKind = req.RecipientKind,
+            PartnerId = req.PartnerId,
+            PrivatePersonId = req.PrivatePersonId,
+            UserId = userId,
+            MovedAt = DateTime.Now,
+            Notes = req.Notes
+        };
+        ctx.StockMovements.Add(movement);
+        ctx.SaveChanges();
+        tx.Commit();
+
+        return new StockOutResult { MovementId = movement.Id, DocNo = docNo };
+    }
+
+    public GoodsReceiptView? GetGoodsReceipt(int companyId, int movementId)
+    {
+        using var ctx = _factory.CreateDbContext();
+        var movement = ctx.StockMovements.AsNoTracking()
+            .FirstOrDefault(x => x.Id == movementId
+                              && x.CompanyId == companyId
+                              && x.MovementType == StockMovementType.In);
+        if (movement == null) return null;
+
+        var lot = ctx.StockLots.AsNoTracking().FirstOrDefault(l => l.Id == movement.LotId);
+        if (lot == null) return null;
+
+        var item = ctx.Items.AsNoTracking().FirstOrDefault(i => i.Id == lot.ItemId);
+        if (item == null) return null;
+
+        var supplier = ctx.Partners.AsNoTracking().FirstOrDefault(p => p.Id == lot.SupplierId);
+        if (supplier == null) return null;
+
+        var company = ctx.Companies.AsNoTracking().FirstOrDefault(co => co.Id == companyId);
+        if (company == null) return null;
+
+        var user = ctx.Users.AsNoTracking().FirstOrDefault(u => u.Id == movement.UserId);
+        if (user == null) return null;
+
+        string? manufacturerName = null;
+        if (item.ManufacturerId.HasValue)
+        {
+            manufacturerName = ctx.Partners.AsNoTracking()
+                .Where(p => p.Id == item.ManufacturerId.Value)
+                .Select(p => p.Name)
+                .FirstOrDefault();
+        }
+
+        return new GoodsReceiptView
+        {
+            DocNo = movement.DocNo ?? "",
+            MovedAt = movement.MovedAt,
+            Company = company,
+            Supplier = supplier,
+            ReceivedBy = user,
+            Item = item,
+            Lot = lot,
+            Qty = movement.Qty,
+            Notes = movement.Notes,
+            ManufacturerName = manufacturerName
+        };
+    }
+
+    public DispatchNoteView? GetDispatchNote(int companyId, int movementId)
+    {
+        using var ctx = _factory.CreateDbContext();
+        var movement = ctx.StockMovements.AsNoTracking()
+            .FirstOrDefault(x => x.Id == movementId
+                              && x.CompanyId == companyId
+                              && x.MovementType == StockMovementType.Out);
+        if (movement == null) return null;
+
+        var lot = ctx.StockLots.AsNoTracking().FirstOrDefault(l => l.Id == movement.LotId);
+        if (lot == null) return null;
+
+        var item = ctx.Items.AsNoTracking().FirstOrDefault(i => i.Id == lot.ItemId);
+        if (item == null) return null;
+
+        var company = ctx.Companies.AsNoTracking().FirstOrDefault(co => co.Id == companyId);
+        if (company == null) return null;
+
+        var user = ctx.Users.AsNoTracking().FirstOrDefault(u => u.Id == movement.UserId);
+        if (user == null) return null;
+
+        Partner? partner = null;
+        PrivatePerson? person = null;
+        if (movement.RecipientKind == RecipientKind.Partner && movement.PartnerId.HasValue)
+        {
+            partner = ctx.Partners.AsNoTracking()
+                .FirstOrDefault(p => p.Id == movement.PartnerId.Value);
+        }
+        else if (movement.RecipientKind == RecipientKind.PrivatePerson && movement.PrivatePersonId.HasValue)
+        {
+            person = ctx.PrivatePersons.AsNoTracking()
+                .FirstOrDefault(p => p.Id == movement.PrivatePersonId.Value);
+        }
+
+        string? manufacturerName = null;
+        if (item.ManufacturerId.HasValue)
+        {
+            manufacturerName = ctx.Partners.AsNoTracking()
+                .Where(p => p.Id == item.ManufacturerId.Value)
+                .Select(p => p.Name)
+                .FirstOrDefault();
+        }
+
+        return new DispatchNoteView
+        {
+            DocNo = movement.DocNo ?? "",
+            MovedAt = movement.MovedAt,
+            Company = company,
+            IssuedBy = user,
+            Item = item,
+            Lot = lot,
+            Qty = movement.Qty,
+            Notes = movement.Notes,
+            RecipientKind = movement.RecipientKind.GetValueOrDefault(),
+            RecipientPartner = partner,
+            RecipientPerson = person,
+            ManufacturerName = manufacturerName
+        };
+    }
+}

@@ -1,0 +1,8 @@
+namespace WPFSklad.Models;
+
+public enum StockMovementType
+{
+    In = 0,
+    Out = 1,
+    Adjust = 2
+}

@@ -1,0 +1,29 @@
+namespace WPFSklad.Models;
+
+public enum MeasureUnit
+{
+	Piece,
+	Kilogram,
+	Gram,
+	Liter,
+	Milliliter,
+	Meter,
+	SquareMeter,
+	CubicMeter,
+	Package,
+	Box,
+	Pair
+}
+
+public enum StockMovementType
+{
+    In,
+    Out,
+    Adjust
+}
+
+public enum RecipientKind
+{
+    Partner,
+    PrivatePerson
+}

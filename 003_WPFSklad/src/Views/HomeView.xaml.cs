@@ -1,0 +1,30 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Extensions.DependencyInjection;
+using WPFSklad.Data;
+using WPFSklad.Data.Repositories;
+using WPFSklad.Services;
+
+namespace WPFSklad.Views;
+
+public partial class HomeView : System.Windows.Controls.UserControl
+{
+    public HomeView()
+    {
+        InitializeComponent();
+        LoadData();
+    }
+
+    private void LoadData()
+    {
+        // Itemssold
+        var mors = App.Current!.Services.GetRequiredService<TransactionRepository>();
+        var paper = mors.GetHistory(DateTime.Today, DateTime.Today, 1, default, Sources.IZLAZ);
+        TxtItemsSold.Text = paper.Count.ToString();
+    }
+
+    private void Refresh_Click(object sender, RoutedEventArgs e)
+    {
+        LoadData();
+    }
+}

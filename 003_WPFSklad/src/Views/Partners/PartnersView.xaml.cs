@@ -1,0 +1,65 @@
+using System.Windows;
+using System.Windows.Controls;
+using Microsoft.Extensions.DependencyInjection;
+using WPFSklad.Models;
+using WPFSklad.Services;
+
+namespace WPFSklad.Views.Partners;
+
+public partial class PartnersView : System.Windows.Controls.UserControl
+{
+    public PartnersView()
+    {
+        InitializeComponent();
+        LoadPartners();
+    }
+
+    private void LoadPartners()
+    {
+        var repo = App.Current!.Services.GetRequiredService<Data.Repositories.PartnerRepository>();
+        PartnersGrid.ItemsSource = repo.GetAll();
+    }
+
+    private void Refresh_Click(object sender, RoutedEventArgs e)
+    {
+        LoadPartners();
+    }
+
+    private void CopyEmail_Click(object sender, RoutedEventArgs e)
+    {
+        if (PartnersGrid.SelectedItem is Partner partner)
+        {
+            System.Windows.Clipboard.SetText(partner.PartnerEmail);
+            MessageBox.Show($"Email \"{partner.PartnerEmail}\" je kopiran u clipboard.", "Kopiran",
+                MessageBoxButton.OK, MessageBoxImage.Information);
+        }
+    }
+
+    private void Edit_Click(object sender, RoutedEventArgs e)
+    {
+        if (PartnersGrid.SelectedItem is Partner partner)
+        {
+            var dlg = new PartnerDialog { Partner = partner };
+            dlg.PartnerWidget.FillForm(partner);
+            if (dlg.ShowDialog() == true)
+                LoadPartners();
+        }
+    }
+
+    private void Delete_Click(object sender, RoutedEventArgs e)
+    {
+        if (PartnersGrid.SelectedItem is not Partner partner) return;
+
+        var result = MessageBox.Show(
+            $"Brišete partnera zajedno sa svim svojim zapisima.\n\nPartner: {partner.Name}\n\nDa li ste sigurni?",
+            "Brisanje partnera",
+            MessageBoxButton.YesNo,
+            MessageBoxImage.Warning);
+
+        if (result != MessageBoxResult.Yes) return;
+
+        var repo = App.Current!.Services.GetRequiredService<Data.Repositories.PartnerRepository>();
+        repo.Delete(partner.Id);
+        LoadPartners();
+    }
+}
