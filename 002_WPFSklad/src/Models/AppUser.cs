@@ -21,6 +21,9 @@ public class AppUser
 
     public bool IsActive { get; set; } = true;
 
+    /// <summary>Administrator of the company (the user who registered it).</summary>
+    public bool IsAdmin { get; set; }
+
     public DateTime CreatedAt { get; set; }
 
     public Company? Company { get; set; }

@@ -41,6 +41,9 @@ public class Company
 
     public string? Bic { get; set; }
 
+    /// <summary>Unique company identifier; each new company gets its own.</summary>
+    public string Uuid { get; set; } = Guid.NewGuid().ToString();
+
     public DateTime CreatedAt { get; set; }
 
     public ICollection<AppUser> Users { get; set; } = new List<AppUser>();

@@ -10,7 +10,7 @@ public class Item
     public int CompanyId { get; set; }
 
     /// <summary>Код на номенклатурата.</summary>
-    public string Code { get; set; } = null!;
+    public string? Code { get; set; }
 
     /// <summary>Име/описание на артикула.</summary>
     public string Name { get; set; } = "";

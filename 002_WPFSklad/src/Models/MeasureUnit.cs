@@ -1,3 +1,5 @@
+using System.ComponentModel.DataAnnotations;
+
 namespace WPFSklad.Models;
 
 /// <summary>
@@ -5,17 +7,17 @@ namespace WPFSklad.Models;
 /// </summary>
 public enum MeasureUnit
 {
-    Piece = 1,
-    Kilogram = 2,
-    Gram = 3,
-    Liter = 4,
-    Milliliter = 5,
-    Meter = 6,
-    SquareMeter = 7,
-    CubicMeter = 8,
-    Package = 9,
-    Box = 10,
-    Pair = 11,
+    [Display(Name = "бр.")] Piece = 1,
+    [Display(Name = "кг")] Kilogram = 2,
+    [Display(Name = "гр")] Gram = 3,
+    [Display(Name = "л")] Liter = 4,
+    [Display(Name = "мл")] Milliliter = 5,
+    [Display(Name = "м")] Meter = 6,
+    [Display(Name = "м²")] SquareMeter = 7,
+    [Display(Name = "м³")] CubicMeter = 8,
+    [Display(Name = "пакет")] Package = 9,
+    [Display(Name = "кутия")] Box = 10,
+    [Display(Name = "чифт")] Pair = 11,
 }
 
 public static class MeasureUnitExtensions

@@ -1,10 +1,42 @@
+using System.Data.Common;
+using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
 using WPFSklad.Models;
 
 namespace WPFSklad.Data;
 
 public class AppDbContext : DbContext
 {
+    /// <summary>SQLite connection string of the program's database (set from appsettings.json by AddWarehouseData).</summary>
+    public static string ConnectionString { get; set; } = "Data Source=wpfsklad.db";
+
+    public AppDbContext() { }
+
+    public AppDbContext(DbContextOptions<AppDbContext> options) : base(options) { }
+
+    protected override void OnConfiguring(DbContextOptionsBuilder options)
+    {
+        if (!options.IsConfigured) options.UseSqlite(ConnectionString);
+        options.AddInterceptors(UnicodeLower.Instance);
+    }
+
+    /// <summary>SQLite's lower() folds only ASCII; searches by ToLower() need it for every letter.</summary>
+    private sealed class UnicodeLower : DbConnectionInterceptor
+    {
+        public static readonly UnicodeLower Instance = new();
+
+        public override void ConnectionOpened(DbConnection connection, ConnectionEndEventData eventData) =>
+            ((SqliteConnection)connection).CreateFunction("lower", (string? s) => s?.ToLowerInvariant());
+
+        public override Task ConnectionOpenedAsync(DbConnection connection, ConnectionEndEventData eventData,
+            CancellationToken cancellationToken = default)
+        {
+            ConnectionOpened(connection, eventData);
+            return Task.CompletedTask;
+        }
+    }
+
     public DbSet<Company> Companies => Set<Company>();
     public DbSet<AppUser> Users => Set<AppUser>();
     public DbSet<Partner> Partners => Set<Partner>();

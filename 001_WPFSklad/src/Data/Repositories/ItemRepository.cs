@@ -11,7 +11,7 @@ public class ItemRepository
         return ctx.Items
             .Where(i => i.CompanyId == companyId)
             .Include(i => i.Manufacturer)
-            .OrderBy(i => i.SortOrder).ThenBy(i => i.ItemCode).ThenBy(i => i.Name)
+            .OrderBy(i => i.Code).ThenBy(i => i.Name)
             .ToList();
     }
 
@@ -27,9 +27,9 @@ public class ItemRepository
         var q = ctx.Items.Where(i => i.CompanyId == companyId).AsQueryable();
         var t = (term ?? "").Trim().ToLower();
         if (t.Length > 0)
-            q = q.Where(i => i.ItemCode.ToLower().Contains(t)
+            q = q.Where(i => i.Code!.ToLower().Contains(t)
                           || i.Name.ToLower().Contains(t));
-        return q.OrderBy(i => i.SortOrder).ThenBy(i => i.ItemCode).ThenBy(i => i.Name).ToList();
+        return q.OrderBy(i => i.Code).ThenBy(i => i.Name).ToList();
     }
 
     public int Insert(Item it)
@@ -44,15 +44,13 @@ public class ItemRepository
     {
         using var ctx = new AppDbContext();
         var e = ctx.Items.First(i => i.CompanyId == it.CompanyId && i.Id == it.Id);
-        e.ItemCode = it.ItemCode;
+        e.Code = it.Code;
         e.Name = it.Name;
         e.Unit = it.Unit;
+        e.PackSize = it.PackSize;
         e.ManufacturerId = it.ManufacturerId;
         e.PhotoPath = it.PhotoPath;
-        e.SortOrder = it.SortOrder;
-        e.Notes = it.Notes;
-        e.IsActive = it.IsActive;
-        e.UpdatedAt = DateTime.UtcNow;
+        e.Description = it.Description;
         ctx.SaveChanges();
     }
 

@@ -17,18 +17,16 @@ public class PartnerRepository
         return ctx.Partners.FirstOrDefault(p => p.CompanyId == companyId && p.Id == id);
     }
 
-    public IReadOnlyList<Partner> Search(int companyId, string term, string field)
+    public IReadOnlyList<Partner> Search(int companyId, string term)
     {
         using var ctx = new AppDbContext();
         var q = ctx.Partners.Where(p => p.CompanyId == companyId);
         var t = (term ?? "").Trim().ToLower();
-        if (field.Contains("Dodavatel")) q = q.Where(p => p.IsSupplier);
-        if (field.Contains("Odběratel")) q = q.Where(p => p.IsCustomer);
         if (t.Length > 0)
             q = q.Where(p => p.Name.ToLower().Contains(t)
-                          || p.Ico.ToLower().Contains(t)
-                          || p.Email.ToLower().Contains(t)
-                          || p.Phone.ToLower().Contains(t));
+                          || p.Eik!.ToLower().Contains(t)
+                          || p.Email!.ToLower().Contains(t)
+                          || p.Phone!.ToLower().Contains(t));
         return q.OrderBy(p => p.Name).ToList();
     }
 
@@ -44,9 +42,12 @@ public class PartnerRepository
     {
         using var ctx = new AppDbContext();
         var e = ctx.Partners.First(x => x.CompanyId == p.CompanyId && x.Id == p.Id);
-        e.Name = p.Name; e.Ico = p.Ico; e.Dic = p.Dic;
-        e.Address = p.Address; e.Email = p.Email; e.Phone = p.Phone; e.Contact = p.Contact;
-        e.IsSupplier = p.IsSupplier; e.IsCustomer = p.IsCustomer;
+        e.Name = p.Name; e.Code = p.Code; e.Eik = p.Eik; e.VatNo = p.VatNo; e.Mol = p.Mol;
+        e.Country = p.Country; e.City = p.City; e.PostCode = p.PostCode;
+        e.Address = p.Address; e.Email = p.Email; e.Phone = p.Phone; e.Web = p.Web;
+        e.Bank = p.Bank; e.Iban = p.Iban; e.Bic = p.Bic; e.ContactName = p.ContactName;
+        e.ContactPosition = p.ContactPosition; e.ContactPhone = p.ContactPhone;
+        e.ContactMobile = p.ContactMobile; e.ContactEmail = p.ContactEmail; e.ContactNotes = p.ContactNotes;
         ctx.SaveChanges();
     }
 

@@ -9,6 +9,123 @@ public class StockRepository
 
     public StockRepository(IDbContextFactory<AppDbContext> factory) => _factory = factory;
 
+    /// <summary>
+    /// Артикули с техните партиди. field: "Code", "Name", "Lot" или null (код, име и партиден №).
+    /// </summary>
+    public IReadOnlyList<StockTreeItem> GetTree(int companyId, string? term, string? field, bool includeZeroQty)
+    {
+        using var ctx = _factory.CreateDbContext();
+        var q = ctx.Items.AsNoTracking()
+            .Where(i => i.CompanyId == companyId)
+            .Include(i => i.Manufacturer)
+            .Include(i => i.Lots).ThenInclude(l => l.Supplier)
+            .AsQueryable();
+
+        var t = (term ?? "").Trim().ToLower();
+        if (!string.IsNullOrEmpty(t) && field == "Code")
+            q = q.Where(i => i.Code!.ToLower().Contains(t));
+        else if (!string.IsNullOrEmpty(t) && field == "Name")
+            q = q.Where(i => i.Name.ToLower().Contains(t));
+        else if (!string.IsNullOrEmpty(t) && field == "Lot")
+            q = q.Where(i => i.Lots.Any(l => l.LotNumber.ToLower().Contains(t)));
+        else if (!string.IsNullOrEmpty(t) && field == null)
+            q = q.Where(i => i.Code!.ToLower().Contains(t) || i.Name.ToLower().Contains(t)
+                          || i.Lots.Any(l => l.LotNumber.ToLower().Contains(t)));
+
+        var items = q.OrderBy(i => i.Code).ThenBy(i => i.Name).ToList();
+
+        var result = new List<StockTreeItem>();
+        foreach (var i in items)
+        {
+            var lots = i.Lots.ToList();
+            bool itemMatched = (i.Code ?? "").ToLower().Contains(t) || i.Name.ToLower().Contains(t);
+            if (!string.IsNullOrEmpty(t) && (field == "Lot" || (field == null && !itemMatched)))
+                lots = lots.Where(l => l.LotNumber.ToLower().Contains(t)).ToList();
+            if (!includeZeroQty)
+                lots = lots.Where(l => l.RemainingQty > 0).ToList();
+            if (string.IsNullOrEmpty(t) && !includeZeroQty && i.Lots.Sum(l => l.RemainingQty) <= 0)
+                continue;
+
+            var treeItem = new StockTreeItem
+            {
+                ItemId = i.Id,
+                ItemName = i.Name,
+                ItemCode = i.Code,
+                Unit = i.Unit,
+                ManufacturerName = i.Manufacturer?.Name,
+                PhotoPath = i.PhotoPath,
+                TotalQty = lots.Sum(l => l.RemainingQty),
+                Lots = lots.Select(l => new StockLotView
+                {
+                    Id = l.Id,
+                    ItemId = l.ItemId,
+                    SupplierId = l.SupplierId,
+                    SupplierName = l.Supplier.Name,
+                    LotNumber = l.LotNumber,
+                    UnitPrice = l.UnitPrice,
+                    PacksCount = l.PacksCount,
+                    ItemsPerPack = l.ItemsPerPack,
+                    RemainingQty = l.RemainingQty,
+                    EntryDate = l.EntryDate,
+                    ExpiryDate = l.ExpiryDate
+                }).OrderBy(l => l.LotNumber).ToList()
+            };
+            result.Add(treeItem);
+        }
+        return result;
+    }
+
+    public IReadOnlyList<MovementView> GetMovements(
+        int companyId,
+        DateTime? fromInclusive,
+        DateTime? toExclusive,
+        StockMovementType? type,
+        string? term)
+    {
+        using var ctx = _factory.CreateDbContext();
+        var q = ctx.StockMovements.AsNoTracking()
+            .Where(m => m.CompanyId == companyId)
+            .AsQueryable();
+
+        if (fromInclusive != null) q = q.Where(m => m.MovedAt >= fromInclusive.Value);
+        if (toExclusive != null)   q = q.Where(m => m.MovedAt < toExclusive.Value);
+        if (type != null)          q = q.Where(m => m.MovementType == type.Value);
+
+        if (!string.IsNullOrWhiteSpace(term))
+        {
+            var t = term.Trim().ToLower();
+            q = q.Where(m => m.Lot.Item.Code!.ToLower().Contains(t)
+                          || m.Lot.Item.Name.ToLower().Contains(t)
+                          || m.Lot.LotNumber.ToLower().Contains(t)
+                          || (m.Partner != null && m.Partner.Name.ToLower().Contains(t))
+                          || (m.PrivatePerson != null && m.PrivatePerson.FullName.ToLower().Contains(t)));
+        }
+
+        return q.OrderByDescending(m => m.Id).Take(2000).Select(m => new MovementView
+        {
+            Id = m.Id,
+            MovedAt = m.MovedAt,
+            MovementType = m.MovementType,
+            ItemId = m.Lot.ItemId,
+            ItemName = m.Lot.Item.Name,
+            Unit = m.Lot.Item.Unit,
+            ItemPhotoPath = m.Lot.Item.PhotoPath,
+            LotId = m.LotId,
+            LotNumber = m.Lot.LotNumber,
+            Qty = m.Qty,
+            DocNo = m.DocNo,
+            RecipientKind = m.RecipientKind,
+            CounterpartyName = m.RecipientKind == WPFSklad.Models.RecipientKind.PrivatePerson
+                ? (m.PrivatePerson != null ? m.PrivatePerson.FullName : null)
+                : (m.Partner != null ? m.Partner.Name : null),
+            CounterpartyKindDisplay = m.RecipientKind == WPFSklad.Models.RecipientKind.PrivatePerson
+                ? "Частно лице"
+                : (m.RecipientKind == WPFSklad.Models.RecipientKind.Partner ? "Партньор" : null),
+            UserName = m.User.FullName ?? m.User.Username,
+            Notes = m.Notes
+        }).ToList();
+    }
+
     public StockLotView? FindLot(int companyId, int itemId, string lotNumber)
     {
         if (string.IsNullOrWhiteSpace(lotNumber)) return null;
@@ -88,6 +205,7 @@ public class StockRepository
                 PacksCount = req.PacksCount,
                 ItemsPerPack = req.ItemsPerPack,
                 RemainingQty = totalQty,
+                EntryDate = DateTime.Now,
                 ExpiryDate = req.ExpiryDate
             };
             ctx.StockLots.Add(lot);
