@@ -15,7 +15,22 @@ public partial class App : System.Windows.Application
         var services = new ServiceCollection();
         // Data + DAO repozitoriji
         services.AddWarehouseData();
+        // Prozori, pogledi, dijalozi (zatvoreni prozor se ne može ponovo prikazati)
+        services.AddTransient<Services.FileService>();
+        services.AddTransient<Views.LoginWindow>();
+        services.AddTransient<Views.RegisterWindow>();
+        services.AddTransient<Views.HomeView>();
+        services.AddTransient<Views.Warehouse.WarehouseView>();
+        services.AddTransient<Views.Warehouse.StockEntryDialog>();
+        services.AddTransient<Views.Warehouse.StockOutDialog>();
+        services.AddTransient<Views.Items.ItemDialog>();
+        services.AddTransient<Views.Items.ItemPickerDialog>();
+        services.AddTransient<Views.Partners.PartnerDialog>();
+        services.AddTransient<Views.Partners.PartnerPickerDialog>();
+        services.AddTransient<Views.Users.UsersView>();
+        services.AddTransient<Views.Users.UserDialog>();
         Services = services.BuildServiceProvider();
+        Services.GetRequiredService<DatabaseInitializer>().Initialize();
 
         // Pokreni login
         var login = Services.GetRequiredService<Views.LoginWindow>();

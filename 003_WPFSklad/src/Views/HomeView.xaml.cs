@@ -18,8 +18,9 @@ public partial class HomeView : System.Windows.Controls.UserControl
     private void LoadData()
     {
         // Itemssold
-        var mors = App.Current!.Services.GetRequiredService<TransactionRepository>();
-        var paper = mors.GetHistory(DateTime.Today, DateTime.Today, 1, default, Sources.IZLAZ);
+        var mors = App.Current!.Services.GetRequiredService<StockRepository>();
+        var companyId = App.Current.Services.GetRequiredService<UserContext>().CompanyId;
+        var paper = mors.GetMovements(companyId, DateTime.Today, DateTime.Today.AddDays(1), Models.StockMovementType.Out, null);
         TxtItemsSold.Text = paper.Count.ToString();
     }
 

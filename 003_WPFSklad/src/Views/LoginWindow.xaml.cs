@@ -10,7 +10,7 @@ public partial class LoginWindow : Window
     public LoginWindow()
     {
         InitializeComponent();
-        Loaded += (_, _) => LoginWatermark.Text = string.Join("  ", MysqlConnectionProvider.GetInfo());
+        Loaded += (_, _) => LoginWatermark.Text = string.Join("  ", "SQLite", Data.AppDbContext.ConnectionString);
     }
 
     private void BtnLogin_Click(object sender, RoutedEventArgs e)

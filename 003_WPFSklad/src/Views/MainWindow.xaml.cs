@@ -58,13 +58,28 @@ public partial class MainWindow : Window
     private void BtnUsers_Click(object sender, RoutedEventArgs e)
     {
         SetActivePage(5);
-        ContentFrame.Navigate(new Users.UsersView());
+        ContentFrame.Navigate(App.Current!.Services.GetRequiredService<Users.UsersView>());
     }
 
     private void BtnPartners_Click(object sender, RoutedEventArgs e)
     {
         SetActivePage(2);
         ContentFrame.Navigate(new Partners.PartnersView());
+    }
+
+    private void SetActivePage(int index)
+    {
+        ToggleButton[] buttons = [BtnHome, BtnWarehouse, BtnPartners, BtnReportOne, BtnReports, BtnUsers];
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            bool active = i == index;
+            buttons[i].IsChecked = active;
+            _icons[i].Opacity = active ? 1.0 : 0.65;
+            _labels[i].Foreground = active
+                ? System.Windows.Media.Brushes.White
+                : (System.Windows.Media.Brush)FindResource("SidebarTextBrush");
+        }
+        TxtSectionTitle.Text = (buttons[index].ToolTip ?? string.Empty).ToString();
     }
 
     private void NavButton_MouseEnter(object sender, MouseEventArgs e)

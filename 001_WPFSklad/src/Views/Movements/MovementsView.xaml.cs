@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using WPFSklad.Data.Repositories;
 using WPFSklad.Models;
-using WPFSklad.ViewModels.Warehouse;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -16,7 +15,6 @@ using System.Windows.Media;
 using Microsoft.Extensions.DependencyInjection;
 using WPFSklad.Data.Repositories;
 using WPFSklad.Models;
-using WPFSklad.ViewModels.Warehouse;
 
 namespace WPFSklad.Views.Movements;
 

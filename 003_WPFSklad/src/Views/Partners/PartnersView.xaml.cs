@@ -17,7 +17,7 @@ public partial class PartnersView : System.Windows.Controls.UserControl
     private void LoadPartners()
     {
         var repo = App.Current!.Services.GetRequiredService<Data.Repositories.PartnerRepository>();
-        PartnersGrid.ItemsSource = repo.GetAll();
+        PartnersGrid.ItemsSource = repo.GetAll(App.Current.Services.GetRequiredService<UserContext>().CompanyId);
     }
 
     private void Refresh_Click(object sender, RoutedEventArgs e)
@@ -29,8 +29,8 @@ public partial class PartnersView : System.Windows.Controls.UserControl
     {
         if (PartnersGrid.SelectedItem is Partner partner)
         {
-            System.Windows.Clipboard.SetText(partner.PartnerEmail);
-            MessageBox.Show($"Email \"{partner.PartnerEmail}\" je kopiran u clipboard.", "Kopiran",
+            System.Windows.Clipboard.SetText(partner.Email ?? string.Empty);
+            MessageBox.Show($"Email \"{partner.Email}\" je kopiran u clipboard.", "Kopiran",
                 MessageBoxButton.OK, MessageBoxImage.Information);
         }
     }
@@ -39,8 +39,8 @@ public partial class PartnersView : System.Windows.Controls.UserControl
     {
         if (PartnersGrid.SelectedItem is Partner partner)
         {
-            var dlg = new PartnerDialog { Partner = partner };
-            dlg.PartnerWidget.FillForm(partner);
+            var dlg = App.Current!.Services.GetRequiredService<PartnerDialog>();
+            dlg.Partner = partner;
             if (dlg.ShowDialog() == true)
                 LoadPartners();
         }
@@ -59,7 +59,7 @@ public partial class PartnersView : System.Windows.Controls.UserControl
         if (result != MessageBoxResult.Yes) return;
 
         var repo = App.Current!.Services.GetRequiredService<Data.Repositories.PartnerRepository>();
-        repo.Delete(partner.Id);
+        repo.Delete(partner.CompanyId, partner.Id);
         LoadPartners();
     }
 }
