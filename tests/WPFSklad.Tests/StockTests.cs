@@ -90,7 +90,7 @@ public class StockTests
     }
 
     [Fact]
-    public void Movements_FilterByDatesAndType_NewestFirst()
+    public void MovementsByDay_FilterByDatesAndType_NewestFirst()
     {
         var app = new TestApp();
         var (user, _) = app.SignedIn();
@@ -111,9 +111,32 @@ public class StockTests
         Assert.Equal(new[] { outMv.MovementId, outMv.MovementId - 1, old.MovementId }, all.Select(m => m.Id));
         Assert.Equal(2, app.Stock.GetMovements(app.Ctx.CompanyId, today, today.AddDays(1), null, null).Count);
         Assert.Equal(old.MovementId, Assert.Single(app.Stock.GetMovements(app.Ctx.CompanyId, null, today, null, null)).Id);
-        var outs = app.Stock.GetMovements(app.Ctx.CompanyId, today, today.AddDays(1), StockMovementType.Out, null);
+        var outs = app.Stock.GetMovements(app.Ctx.CompanyId, null, null, StockMovementType.Out, null);
         Assert.Equal(("S", "Партньор", user.Username), (outs.Single().CounterpartyName, outs.Single().CounterpartyKindDisplay, outs.Single().UserName));
         Assert.Equal(2, app.Stock.GetMovements(app.Ctx.CompanyId, null, null, StockMovementType.In, "мля").Count);
         Assert.Empty(app.Stock.GetMovements(app.Ctx.CompanyId, null, null, null, "няма"));
+    }
+
+    [Fact]
+    public void Home_CountsTodaysDispatchesOnly()
+    {
+        var app = new TestApp();
+        app.SignedIn();
+        var s = app.NewPartner("S");
+        var lotId = app.Receive(app.NewItem("Мляко"), s, "L1", 10).LotId;
+        StockOutResult Out() => app.Stock.AddOut(app.Ctx.CompanyId, app.Ctx.UserId, new StockOutRequest
+            { LotId = lotId, Qty = 1, RecipientKind = RecipientKind.Partner, PartnerId = s });
+        var yesterday = Out();
+        Out();
+        Out();
+        using (var db = new AppDbContext())
+        {
+            db.StockMovements.Single(m => m.Id == yesterday.MovementId).MovedAt = DateTime.Today.AddSeconds(-1);
+            db.SaveChanges();
+        }
+
+        // HomeView: GetMovements of type Out for today
+        var today = app.Stock.GetMovements(app.Ctx.CompanyId, DateTime.Today, DateTime.Today.AddDays(1), StockMovementType.Out, null);
+        Assert.Equal(2, today.Count);
     }
 }

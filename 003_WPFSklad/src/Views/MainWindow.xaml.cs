@@ -21,11 +21,11 @@ public partial class MainWindow : Window
 
         _icons =
         [
-            IcoHome, IcoWarehouse, IcoPartners, IcoReportOne, IcoReports, IcoUsers
+            IcoHome, IcoWarehouse, IcoPartners, IcoReportOne, IcoReports, IcoUsers, IcoMovements
         ];
         _labels =
         [
-            LblHome, LblWarehouse, LblPartners, LblReportOne, LblReports, LblUsers
+            LblHome, LblWarehouse, LblPartners, LblReportOne, LblReports, LblUsers, LblMovements
         ];
 
         ContentFrame.Navigate(App.Current!.Services.GetRequiredService<HomeView>());
@@ -41,6 +41,12 @@ public partial class MainWindow : Window
     {
         SetActivePage(1);
         ContentFrame.Navigate(App.Current!.Services.GetRequiredService<Warehouse.WarehouseView>());
+    }
+
+    private void BtnMovements_Click(object sender, RoutedEventArgs e)
+    {
+        SetActivePage(6);
+        ContentFrame.Navigate(new Movements.MovementsView());
     }
 
     private void BtnReportOne_Click(object sender, RoutedEventArgs e)
@@ -69,7 +75,7 @@ public partial class MainWindow : Window
 
     private void SetActivePage(int index)
     {
-        ToggleButton[] buttons = [BtnHome, BtnWarehouse, BtnPartners, BtnReportOne, BtnReports, BtnUsers];
+        ToggleButton[] buttons = [BtnHome, BtnWarehouse, BtnPartners, BtnReportOne, BtnReports, BtnUsers, BtnMovements];
         for (int i = 0; i < buttons.Length; i++)
         {
             bool active = i == index;

@@ -43,8 +43,52 @@ public partial class MovementsView : UserControl
         public Brush QtyBrush { get; set; } = null!;
     }
 
+    private static readonly Brush InBrush = new SolidColorBrush(Color.FromRgb(0x05, 0x96, 0x69));
+    private static readonly Brush OutBrush = new SolidColorBrush(Color.FromRgb(0xDC, 0x26, 0x26));
+
     public MovementsView()
     {
         InitializeComponent();
+        LoadData();
+    }
+
+    // Pohyby firmy seskupené po dnech, nejnovější den nahoře.
+    private void LoadData()
+    {
+        var services = App.Current!.Services;
+        var files = services.GetRequiredService<WPFSklad.Services.FileService>();
+        var companyId = services.GetRequiredService<WPFSklad.Services.UserContext>().CompanyId;
+        var movements = services.GetRequiredService<StockRepository>().GetMovements(companyId, null, null, null, null);
+
+        DaysList.ItemsSource = movements
+            .GroupBy(m => m.MovedAt.Date)
+            .OrderByDescending(g => g.Key)
+            .Select(g => new DayGroup
+            {
+                Date = g.Key,
+                DateDisplay = g.Key.ToString("d. M. yyyy"),
+                CountDisplay = $"({g.Count()} pohybů)",
+                InDisplay = $"Příjem: {g.Where(m => m.MovementType == StockMovementType.In).Sum(m => m.Qty):0.###}",
+                OutDisplay = $"Výdej: {g.Where(m => m.MovementType == StockMovementType.Out).Sum(m => m.Qty):0.###}",
+                Rows = g.OrderByDescending(m => m.MovedAt).Select(m =>
+                {
+                    bool isOut = m.MovementType == StockMovementType.Out;
+                    return new Row
+                    {
+                        Movement = m,
+                        TimeDisplay = m.MovedAt.ToString("HH:mm"),
+                        TypeDisplay = m.MovementType switch
+                        {
+                            StockMovementType.In => "Příjem", StockMovementType.Out => "Výdej", _ => "Korekce"
+                        },
+                        TypeIcon = isOut ? "↑" : "↓",
+                        TypeBrush = isOut ? OutBrush : InBrush,
+                        ThumbPath = files.ToThumbAbsolutePath(m.ItemPhotoPath),
+                        LotDisplay = $"šarže {m.LotNumber}",
+                        QtyDisplay = $"{(isOut ? "−" : "+")}{m.Qty:0.###} {m.Unit.ToDisplay()}",
+                        QtyBrush = isOut ? OutBrush : InBrush
+                    };
+                }).ToList()
+            }).ToList();
     }
 }

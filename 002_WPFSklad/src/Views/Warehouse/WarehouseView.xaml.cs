@@ -87,6 +87,42 @@ public partial class WarehouseView : UserControl
         if (dlg.ShowDialog() == true) Reload();
     }
 
+    private void NewItem_Click(object sender, RoutedEventArgs e) => EditItem(new Item { CompanyId = _userCtx.CompanyId });
+
+    private void NodeEdit_Click(object sender, RoutedEventArgs e)
+    {
+        if (sender is not FrameworkElement fe || fe.Tag is not ItemNode node) return;
+        var item = App.Current!.Services.GetRequiredService<ItemRepository>().GetById(_userCtx.CompanyId, node.ItemId);
+        if (item != null) EditItem(item);
+    }
+
+    private void EditItem(Item item)
+    {
+        var dlg = App.Current!.Services.GetRequiredService<Items.ItemDialog>();
+        dlg.Owner = Window.GetWindow(this);
+        dlg.Item = item;
+        if (dlg.ShowDialog() == true) Reload();
+    }
+
+    private void NodeDelete_Click(object sender, RoutedEventArgs e)
+    {
+        if (sender is not FrameworkElement fe || fe.Tag is not ItemNode node) return;
+        try
+        {
+            var result = MessageBox.Show(
+                $"Изтривате артикул \"{node.ItemName}\" ({node.ItemCode}).\nПроизводител: {node.ManufacturerName}\n\nСигурни ли сте?",
+                "Потвърждение за изтриване", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            if (result != MessageBoxResult.Yes) return;
+
+            App.Current!.Services.GetRequiredService<ItemRepository>().Delete(_userCtx.CompanyId, node.ItemId);
+            Reload();
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show(ex.Message, "Грешка", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
+    }
+
     private void Out_Click(object sender, RoutedEventArgs e)
     {
         if (sender is not FrameworkElement fe || fe.Tag is not LotNode node) return;

@@ -35,6 +35,14 @@ public partial class PartnersView : System.Windows.Controls.UserControl
         }
     }
 
+    private void Add_Click(object sender, RoutedEventArgs e)
+    {
+        var dlg = App.Current!.Services.GetRequiredService<PartnerDialog>();
+        dlg.Partner = new Partner { CompanyId = App.Current.Services.GetRequiredService<UserContext>().CompanyId };
+        if (dlg.ShowDialog() == true)
+            LoadPartners();
+    }
+
     private void Edit_Click(object sender, RoutedEventArgs e)
     {
         if (PartnersGrid.SelectedItem is Partner partner)
