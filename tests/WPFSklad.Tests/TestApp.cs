@@ -14,12 +14,12 @@ public sealed class TestApp
     public string Dir { get; } = Directory.CreateTempSubdirectory("wpfsklad-").FullName;
     public IServiceProvider Services { get; }
 
-    public TestApp(string reportServerUrl = "http://127.0.0.1:9/", bool initialize = true)
+    public TestApp(string reportServerUrl = "http://127.0.0.1:9/")
     {
         File.WriteAllText(Path.Combine(Dir, "appsettings.json"),
             $$"""{"ConnectionStrings":{"Default":"Data Source=sklad.db"},"ReportServer":{"BaseUrl":"{{reportServerUrl}}"} }""");
         Services = new ServiceCollection().AddWarehouseData(Dir).BuildServiceProvider();
-        if (initialize) Get<DatabaseInitializer>().Initialize();
+        Get<DatabaseInitializer>().Initialize();
     }
 
     public T Get<T>() where T : notnull => Services.GetRequiredService<T>();
