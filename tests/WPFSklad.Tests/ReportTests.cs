@@ -28,7 +28,11 @@ public class ReportTests
 
         var receipt = ReportBuilders.BuildGoodsReceipt(app.Stock.GetGoodsReceipt(app.Ctx.CompanyId, entry.MovementId)!);
         var r = receipt.Tables["Receipt"]!.Rows[0];
-        Assert.Equal((entry.DocNo, "Firma admin", "10 кг."), (r["DocNo"], r["RcvName"], r["Qty"]));
+        Assert.Equal((entry.DocNo, "Firma admin", "10 кг.", "2"), (r["DocNo"], r["RcvName"], r["Qty"], r["PacksCount"]));
+        var second = app.Receive(item, partner, "L-01", packs: 3, perPack: 5);     // into the same lot
+        var r2 = ReportBuilders.BuildGoodsReceipt(app.Stock.GetGoodsReceipt(app.Ctx.CompanyId, second.MovementId)!)
+            .Tables["Receipt"]!.Rows[0];
+        Assert.Equal(("15 кг.", "3"), (r2["Qty"], r2["PacksCount"]));
 
         var note = ReportBuilders.BuildDispatchNote(app.Stock.GetDispatchNote(app.Ctx.CompanyId, outMv.MovementId)!);
         var d = note.Tables["Dispatch"]!.Rows[0];

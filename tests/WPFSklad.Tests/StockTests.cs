@@ -1,3 +1,4 @@
+using Microsoft.EntityFrameworkCore;
 using WPFSklad.Data;
 using WPFSklad.Data.Repositories;
 using WPFSklad.Models;
@@ -138,5 +139,31 @@ public class StockTests
         // HomeView: GetMovements of type Out for today
         var today = app.Stock.GetMovements(app.Ctx.CompanyId, DateTime.Today, DateTime.Today.AddDays(1), StockMovementType.Out, null);
         Assert.Equal(2, today.Count);
+    }
+
+    [Fact]
+    public void Delete_RefusedWhileStockHistoryUsesIt_DeleteLotTakesItsMovements()
+    {
+        var app = new TestApp();
+        var (_, company) = app.SignedIn();
+        var users = app.Get<UserRepository>();
+        var items = app.Get<ItemRepository>();
+        var clerk = users.Insert(new AppUser { CompanyId = company.Id, Username = "clerk", IsActive = true }, "pw");
+        var supplier = app.NewPartner("Доставчик");
+        var item = app.NewItem("Олио");
+        var lot = app.Receive(item, supplier, "L-1", packs: 4).LotId;
+        app.Stock.AddOut(company.Id, clerk, new StockOutRequest
+            { LotId = lot, Qty = 1, RecipientKind = RecipientKind.Partner, PartnerId = supplier });
+        int Movements() => app.Stock.GetMovements(company.Id, null, null, null, null).Count;
+
+        Assert.Throws<DbUpdateException>(() => users.Delete(company.Id, clerk));
+        Assert.Equal(2, Movements());
+        Assert.Throws<DbUpdateException>(() => items.Delete(company.Id, item));
+        Assert.Throws<DbUpdateException>(() => app.Get<PartnerRepository>().Delete(company.Id, supplier));
+
+        app.Stock.DeleteLot(company.Id, lot);
+        Assert.Equal(0, Movements());
+        items.Delete(company.Id, item);
+        Assert.Null(items.GetById(company.Id, item));
     }
 }

@@ -391,7 +391,7 @@ public static class ReportBuilders
         dr["Unit"]         = r.Item.Unit.ToDisplay();
         dr["LotNumber"]    = r.Lot.LotNumber;
         dr["ExpiryDate"]   = r.Lot.ExpiryDate.ToString("dd.MM.yyyy");
-        dr["PacksCount"]   = r.Lot.PacksCount.ToString();
+        dr["PacksCount"]   = $"{r.Qty / r.Lot.ItemsPerPack:0.###}";
         dr["ItemsPerPack"] = r.Lot.ItemsPerPack.ToString();
         dr["Qty"]          = $"{r.Qty:0.###} {r.Item.Unit.ToDisplay()}";
         dr["UnitPrice"]    = $"{r.Lot.UnitPrice:N2} €";

@@ -116,7 +116,14 @@ public class AppDbContext : DbContext
         mb.Entity<StockLot>()
           .HasOne(l => l.Item)
           .WithMany(i => i.Lots)
-          .HasForeignKey(l => l.ItemId);
+          .HasForeignKey(l => l.ItemId)
+          .OnDelete(DeleteBehavior.Restrict);
+
+        mb.Entity<StockMovement>()
+          .HasOne(m => m.User)
+          .WithMany()
+          .HasForeignKey(m => m.UserId)
+          .OnDelete(DeleteBehavior.Restrict);
 
         // StockMovement: two optional recipient FKs — use explicit FK properties, not shadow props
         mb.Entity<StockMovement>()

@@ -68,8 +68,8 @@ public partial class MovementsView : UserControl
                 Date = g.Key,
                 DateDisplay = g.Key.ToString("d. M. yyyy"),
                 CountDisplay = $"({g.Count()} pohybů)",
-                InDisplay = $"Příjem: {g.Where(m => m.MovementType == StockMovementType.In).Sum(m => m.Qty):0.###}",
-                OutDisplay = $"Výdej: {g.Where(m => m.MovementType == StockMovementType.Out).Sum(m => m.Qty):0.###}",
+                InDisplay = $"Příjem: {g.Count(m => m.MovementType == StockMovementType.In)}",
+                OutDisplay = $"Výdej: {g.Count(m => m.MovementType == StockMovementType.Out)}",
                 Rows = g.OrderByDescending(m => m.MovedAt).Select(m =>
                 {
                     bool isOut = m.MovementType == StockMovementType.Out;

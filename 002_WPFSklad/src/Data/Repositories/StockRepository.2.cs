@@ -292,6 +292,16 @@ public class StockRepository
         return new StockOutResult { MovementId = movement.Id, DocNo = docNo };
     }
 
+    /// <summary>Изтрива цялата партида заедно с движенията ѝ.</summary>
+    public void DeleteLot(int companyId, int lotId)
+    {
+        using var ctx = _factory.CreateDbContext();
+        var lot = ctx.StockLots.FirstOrDefault(l => l.Id == lotId && l.CompanyId == companyId);
+        if (lot == null) return;
+        ctx.StockLots.Remove(lot);
+        ctx.SaveChanges();
+    }
+
     public GoodsReceiptView? GetGoodsReceipt(int companyId, int movementId)
     {
         using var ctx = _factory.CreateDbContext();

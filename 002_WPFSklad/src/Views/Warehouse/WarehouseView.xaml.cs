@@ -134,6 +134,24 @@ public partial class WarehouseView : UserControl
         if (dlg.ShowDialog() == true) Reload();
     }
 
+    private void LotDelete_Click(object sender, RoutedEventArgs e)
+    {
+        if (sender is not FrameworkElement fe || fe.Tag is not LotNode node) return;
+        try
+        {
+            var result = MessageBox.Show("Изтривате цялата партида на този артикул.\n\nСигурни ли сте?",
+                "Потвърждение за изтриване", MessageBoxButton.YesNo, MessageBoxImage.Question);
+            if (result != MessageBoxResult.Yes) return;
+
+            _stock.DeleteLot(_userCtx.CompanyId, node.Lot.Id);
+            Reload();
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show($"Грешка при изтриване: {ex.Message}", "Грешка", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
+    }
+
     public class ItemNode
     {
         public int ItemId { get; set; }

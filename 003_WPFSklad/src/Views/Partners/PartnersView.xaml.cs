@@ -66,8 +66,15 @@ public partial class PartnersView : System.Windows.Controls.UserControl
 
         if (result != MessageBoxResult.Yes) return;
 
-        var repo = App.Current!.Services.GetRequiredService<Data.Repositories.PartnerRepository>();
-        repo.Delete(partner.CompanyId, partner.Id);
-        LoadPartners();
+        try
+        {
+            var repo = App.Current!.Services.GetRequiredService<Data.Repositories.PartnerRepository>();
+            repo.Delete(partner.CompanyId, partner.Id);
+            LoadPartners();
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show(ex.Message, "Greška", MessageBoxButton.OK, MessageBoxImage.Error);
+        }
     }
 }
