@@ -36,7 +36,7 @@ public partial class App : Application
 
         // WPF
         services.AddSingleton<MainWindow>();
-        services.AddSingleton<LoginWindow>();
+        services.AddTransient<LoginWindow>();
         services.AddSingleton<RegisterWindow>();
 
         // Data (EF Core)
@@ -45,11 +45,11 @@ public partial class App : Application
 
         // Data (Repositories)
         services.AddScoped<WPFSklad.Data.Repositories.ICategoryRepository, WPFSklad.Data.Repositories.CategoryRepository>();
-        services.AddScoped<WPFSklad.Data.Repositories.IItemRepository, WPFSklad.Data.Repositories.ItemRepository>();
-        services.AddScoped<WPFSklad.Data.Repositories.IStockRepository, WPFSklad.Data.Repositories.StockRepository>();
+        services.AddScoped<WPFSklad.Data.Repositories.ItemRepository>();
+        services.AddScoped<WPFSklad.Data.Repositories.StockRepository>();
         services.AddScoped<WPFSklad.Data.Repositories.IMovementRepository, WPFSklad.Data.Repositories.MovementRepository>();
         services.AddScoped<WPFSklad.Data.Repositories.IAppUserRepository, WPFSklad.Data.Repositories.AppUserRepository>();
-        services.AddScoped<WPFSklad.Data.Repositories.IPartnerRepository, WPFSklad.Data.Repositories.PartnerRepository>();
+        services.AddScoped<WPFSklad.Data.Repositories.PartnerRepository>();
 
         // Services
         services.AddSingleton<INavigationService, NavigationService>();
@@ -99,7 +99,7 @@ public partial class App : Application
 
     public void ShowMainAfterLogin()
     {
-        var login = Services.GetRequiredService<LoginWindow>();
+        var login = Windows.OfType<LoginWindow>().First();
         var main = Services.GetRequiredService<MainWindow>();
 
         login.Hide();

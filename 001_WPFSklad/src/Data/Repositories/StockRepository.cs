@@ -181,6 +181,7 @@ public class StockRepository
         }
         else
         {
+            lot.SupplierId = req.SupplierId;
             lot.UnitPrice = req.UnitPrice;
             lot.PacksCount += req.PacksCount;
             lot.ItemsPerPack = req.ItemsPerPack;
@@ -189,7 +190,7 @@ public class StockRepository
             lot.UserId = userId;
         }
 
-        var docNo = $"I-{item.ItemCode}-{req.LotNumber}";
+        var docNo = $"I-{item.ItemCode}-{req.LotNumber}-{ctx.StockMovements.Count(m => m.LotId == lot.Id && m.MovementType == StockMovementType.In) + 1}";
         var mv = new StockMovement
         {
             CompanyId = companyId,

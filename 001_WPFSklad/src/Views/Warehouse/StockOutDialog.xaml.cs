@@ -10,7 +10,7 @@ public partial class StockOutDialog : Window
 {
     public StockLotView? Lot { get; set; }
     public string? ItemName { get; set; }
-    public MeasureUnit Unit { get; set; } = MeasureUnit.Packs;
+    public MeasureUnit Unit { get; set; } = MeasureUnit.Package;
 
     public StockOutDialog()
     {
