@@ -38,7 +38,7 @@ public class StartAndAuthTests
 
         var (user, company) = auth.Register(new RegistrationData
             { Username = "ana", Password = "pass1", FullName = "Ana", CompanyName = "Alfa", Eik = "111", CompanyEmail = "a@alfa.bg" });
-        var (_, second) = auth.Register(new RegistrationData { Username = "boris", Password = "pass2", CompanyName = "Beta" });
+        var (_, second) = auth.Register(new RegistrationData { Username = " boris ", Password = "pass2", CompanyName = "Beta" });
 
         Assert.True(auth.UsernameExists("ana"));          // RegisterWindow refuses a taken username with this
         Assert.True(user.IsAdmin);
@@ -47,6 +47,7 @@ public class StartAndAuthTests
         var stored = app.Get<UserRepository>().GetById(company.Id, user.Id)!;
         Assert.NotEqual("pass1", stored.PasswordHash);
         Assert.Equal("a@alfa.bg", new AppDbContext().Companies.Single(c => c.Id == company.Id).Email);
+        Assert.True(auth.Login("boris", "pass2"));          // stored trimmed, as Login looks it up
     }
 
     [Fact]

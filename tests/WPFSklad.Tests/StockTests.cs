@@ -142,7 +142,7 @@ public class StockTests
     }
 
     [Fact]
-    public void Delete_RefusedWhileStockHistoryUsesIt_DeleteLotTakesItsMovements()
+    public void Delete_RefusedWhileStockHistoryUsesIt_DeleteLotTakesItsMovements_NumbersGoOn()
     {
         var app = new TestApp();
         var (_, company) = app.SignedIn();
@@ -165,5 +165,17 @@ public class StockTests
         Assert.Equal(0, Movements());
         items.Delete(company.Id, item);
         Assert.Null(items.GetById(company.Id, item));
+
+        var sugar = app.NewItem("Захар");
+        var z1 = app.Receive(sugar, supplier, "Z-1", packs: 2).LotId;
+        var z2 = app.Receive(sugar, supplier, "Z-2", packs: 2).LotId;
+        StockOutResult Out(int lotId) => app.Stock.AddOut(company.Id, app.Ctx.UserId, new StockOutRequest
+            { LotId = lotId, Qty = 1, RecipientKind = RecipientKind.Partner, PartnerId = supplier });
+        Out(z1);
+        Out(z2);
+        app.Stock.DeleteLot(company.Id, z1);                 // СР and ЕБ numbers go on from the highest left
+        var year = DateTime.Now.Year;
+        Assert.Equal($"СР/{year}/00003", app.Receive(sugar, supplier, "Z-3", packs: 1).DocNo);
+        Assert.Equal($"ЕБ/{year}/00003", Out(z2).DocNo);
     }
 }

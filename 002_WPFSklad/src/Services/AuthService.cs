@@ -36,7 +36,7 @@ public class AuthService
         };
         var user = new AppUser
         {
-            Company = company, Username = d.Username, PasswordHash = PasswordHasher.Hash(d.Password),
+            Company = company, Username = d.Username.Trim(), PasswordHash = PasswordHasher.Hash(d.Password),
             FullName = d.FullName, Email = d.UserEmail, IsActive = true, IsAdmin = true
         };
         db.Users.Add(user);

@@ -42,4 +42,12 @@ public class PrivatePersonRepository
         db.SaveChanges();
         return p.Id;
     }
+
+    public void Delete(int companyId, int id)
+    {
+        using var db = _factory.CreateDbContext();
+        var ex = db.PrivatePersons.FirstOrDefault(p => p.CompanyId == companyId && p.Id == id);
+        if (ex is null) return;
+        db.PrivatePersons.Remove(ex); db.SaveChanges();
+    }
 }

@@ -216,10 +216,14 @@ public class StockRepository
         int year = DateTime.Now.Year;
         DateTime yearStart = new DateTime(year, 1, 1);
         DateTime yearEnd = yearStart.AddYears(1);
-        int next = ctx.StockMovements.Count(m =>
+        string prefix = $"СР/{year}/";
+        int next = ctx.StockMovements.Where(m =>
             m.CompanyId == companyId && m.MovementType == StockMovementType.In
-            && m.MovedAt >= yearStart && m.MovedAt < yearEnd) + 1;
-        string docNo = $"СР/{year}/{next:D5}";
+            && m.MovedAt >= yearStart && m.MovedAt < yearEnd && m.DocNo!.StartsWith(prefix))
+            .Select(m => m.DocNo!).AsEnumerable()
+            .Select(d => int.TryParse(d[prefix.Length..], out var n) ? n : 0)
+            .DefaultIfEmpty().Max() + 1;
+        string docNo = $"{prefix}{next:D5}";
 
         var movement = new StockMovement
         {
@@ -265,10 +269,14 @@ public class StockRepository
             int year = DateTime.Now.Year;
             DateTime yearStart = new DateTime(year, 1, 1);
             DateTime yearEnd = yearStart.AddYears(1);
-            int next = ctx.StockMovements.Count(m =>
+            string prefix = $"ЕБ/{year}/";
+            int next = ctx.StockMovements.Where(m =>
                 m.CompanyId == companyId && m.MovementType == StockMovementType.Out
-                && m.MovedAt >= yearStart && m.MovedAt < yearEnd) + 1;
-            docNo = $"ЕБ/{year}/{next:D5}";
+                && m.MovedAt >= yearStart && m.MovedAt < yearEnd && m.DocNo!.StartsWith(prefix))
+                .Select(m => m.DocNo!).AsEnumerable()
+                .Select(d => int.TryParse(d[prefix.Length..], out var n) ? n : 0)
+                .DefaultIfEmpty().Max() + 1;
+            docNo = $"{prefix}{next:D5}";
         }
 
         var movement = new StockMovement

@@ -14,6 +14,7 @@ public partial class ItemDialog : Window
     private readonly PartnerRepository _partners;
     private readonly UserContext _userCtx;
     private readonly FileService _files;
+    private string? _storedPhoto;   // снимката, записана в базата: изтрива се едва след запис
 
     public Item Item { get; set; } = new();
 
@@ -25,11 +26,17 @@ public partial class ItemDialog : Window
         _files = files;
         InitializeComponent();
         Loaded += (_, _) => Bind();
+        Closed += (_, _) =>
+        {
+            if (DialogResult != true && !string.IsNullOrEmpty(Item.PhotoPath) && Item.PhotoPath != _storedPhoto)
+                _files.DeleteItemPhoto(Item.PhotoPath);
+        };
     }
 
     private void Bind()
     {
         Title = Item.Id == 0 ? "Нов артикул" : "Редактиране на артикул";
+        _storedPhoto = Item.PhotoPath;
         var units = Enum.GetValues<MeasureUnit>().Select(u => new { Name = u.ToDisplay(), Value = u }).ToList();
         UnitCombo.ItemsSource = units;
         UnitCombo.SelectedValue = Item.Unit;
@@ -105,7 +112,7 @@ public partial class ItemDialog : Window
         {
             var oldPath = Item.PhotoPath;
             Item.PhotoPath = await _files.SaveItemPhotoAsync(ofd.FileName);
-            if (!string.IsNullOrEmpty(oldPath))
+            if (!string.IsNullOrEmpty(oldPath) && oldPath != _storedPhoto)
                 _files.DeleteItemPhoto(oldPath);
             RefreshPhoto();
         }
@@ -119,7 +126,7 @@ public partial class ItemDialog : Window
     {
         if (!string.IsNullOrEmpty(Item.PhotoPath))
         {
-            _files.DeleteItemPhoto(Item.PhotoPath);
+            if (Item.PhotoPath != _storedPhoto) _files.DeleteItemPhoto(Item.PhotoPath);
             Item.PhotoPath = null;
         }
         RefreshPhoto();
@@ -138,6 +145,7 @@ public partial class ItemDialog : Window
 
             if (Item.Id == 0) Item.Id = _repo.Insert(Item);
             else _repo.Update(Item);
+            if (!string.IsNullOrEmpty(_storedPhoto) && _storedPhoto != Item.PhotoPath) _files.DeleteItemPhoto(_storedPhoto);
             DialogResult = true;
         }
         catch (Exception ex) { MessageBox.Show($"Грешка: {ex.Message}", "Грешка", MessageBoxButton.OK, MessageBoxImage.Error); }

@@ -111,9 +111,9 @@ namespace WPFSklad.Views.Warehouse
                 !int.TryParse(ItemsPerPackBox.Text, out var per) || per <= 0) { Warn("Количествата трябва да са > 0."); return; }
 
             decimal unitPrice = 0;
-            if (!string.IsNullOrWhiteSpace(UnitPriceBox.Text))
-                decimal.TryParse(UnitPriceBox.Text.Replace(',', '.'),
-                                 NumberStyles.Any, CultureInfo.InvariantCulture, out unitPrice);
+            if (!string.IsNullOrWhiteSpace(UnitPriceBox.Text) &&
+                !decimal.TryParse(UnitPriceBox.Text.Replace(',', '.'),
+                                  NumberStyles.Any, CultureInfo.InvariantCulture, out unitPrice)) { Warn("Невалидна единична цена."); return; }
 
             StockEntryResult result;
             try
@@ -137,6 +137,7 @@ namespace WPFSklad.Views.Warehouse
                 return;
             }
 
+            IsEnabled = false;
             if (issueReceipt)
             {
                 try

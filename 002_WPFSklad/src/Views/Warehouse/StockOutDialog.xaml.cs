@@ -67,28 +67,28 @@ namespace WPFSklad.Views.Warehouse
 
             int? partnerId = null, ppId = null;
             RecipientKind kind;
-            if (PartnerRadio.IsChecked == true)
-            {
-                if (_partnerId == null) { Warn("Изберете контрагент."); return; }
-                partnerId = _partnerId; kind = RecipientKind.Partner;
-            }
-            else
-            {
-                if (string.IsNullOrWhiteSpace(PpNameBox.Text)) { Warn("Името е задължително."); return; }
-                ppId = _ppRepo.Insert(new PrivatePerson
-                {
-                    CompanyId = _userCtx.CompanyId,
-                    FullName = PpNameBox.Text.Trim(),
-                    IdentNo = N(PpIdentBox.Text),
-                    Phone = N(PpPhoneBox.Text),
-                    Address = N(PpAddressBox.Text)
-                });
-                kind = RecipientKind.PrivatePerson;
-            }
-
             StockOutResult result;
             try
             {
+                if (PartnerRadio.IsChecked == true)
+                {
+                    if (_partnerId == null) { Warn("Изберете контрагент."); return; }
+                    partnerId = _partnerId; kind = RecipientKind.Partner;
+                }
+                else
+                {
+                    if (string.IsNullOrWhiteSpace(PpNameBox.Text)) { Warn("Името е задължително."); return; }
+                    ppId = _ppRepo.Insert(new PrivatePerson
+                    {
+                        CompanyId = _userCtx.CompanyId,
+                        FullName = PpNameBox.Text.Trim(),
+                        IdentNo = N(PpIdentBox.Text),
+                        Phone = N(PpPhoneBox.Text),
+                        Address = N(PpAddressBox.Text)
+                    });
+                    kind = RecipientKind.PrivatePerson;
+                }
+
                 result = _stock.AddOut(_userCtx.CompanyId, _userCtx.UserId, new StockOutRequest
                 {
                     LotId = Lot.Id,
@@ -104,9 +104,11 @@ namespace WPFSklad.Views.Warehouse
             {
                 MessageBox.Show("Грешка: " + ex.Message, "Грешка",
                                 MessageBoxButton.OK, MessageBoxImage.Error);
+                if (ppId != null) _ppRepo.Delete(_userCtx.CompanyId, ppId.Value);
                 return;
             }
 
+            IsEnabled = false;
             if (issueNote)
             {
                 try
