@@ -81,6 +81,7 @@ public class AppDbContext : DbContext
         // Partner unique per company
         mb.Entity<Partner>()
           .HasIndex(p => new { p.CompanyId, p.Name })
+          .IsUnique()
           .HasDatabaseName("UX_partner_name");
 
         mb.Entity<Partner>()

@@ -12,7 +12,8 @@ public enum MeasureUnit
 	CubicMeter,
 	Package,
 	Box,
-	Pair
+	Pair,
+	Other
 }
 
 public enum StockMovementType

@@ -11,29 +11,29 @@ public class StockRepository
         using var cn = Db.Open();
 
         var sql = @"
-            SELECT	i.item_id, i.category_id, i.name, i.unit, i.manufacturer_id, i.photo_path,
-					m.name AS manufacturer_name,
-                    COALESCE(SUM(l.remaining_qty),0) AS total_qty,
-                    (SELECT unit_cost FROM stock_lots WHERE item_id=i.item_id AND company_id=@c ORDER BY lot_id DESC LIMIT 1) AS last_cost
+            SELECT	i.ItemId, i.CategoryId, i.Name, i.Unit, i.ManufacturerId, i.PhotoPath,
+					m.Name AS ManufacturerName,
+                    COALESCE(SUM(l.RemainingQty),0) AS TotalQty,
+                    (SELECT UnitCost FROM stock_lots WHERE ItemId=i.ItemId AND CompanyId=@c ORDER BY LotId DESC LIMIT 1) AS LastCost
             FROM items i
-			LEFT JOIN stock_lots l ON l.item_id=i.item_id AND l.company_id=@c
-			LEFT JOIN manufacturers m ON i.manufacturer_id=m.manufacturer_id
+			LEFT JOIN stock_lots l ON l.ItemId=i.ItemId AND l.CompanyId=@c
+			LEFT JOIN manufacturers m ON i.ManufacturerId=m.ManufacturerId
             WHERE 1=1";
         if (!string.IsNullOrWhiteSpace(term)) {
             term = term.Trim();
             sql += field switch {
                 //PřePokusom o nalezení EAN nebo podle kódu nebo podle SN
-                "EAN" => " AND (EXISTS(SELECT 1 FROM item_barcodes ib WHERE ib.item_id=i.item_id AND ib.value=@t)"
-                        + " OR EXISTS(SELECT 1 FROM stock_lots l WHERE l.item_id=i.item_id AND l.serial_no=@t))",
-                "Code" => " AND EXISTS(SELECT 1 FROM stock_lots l WHERE l.item_id=i.item_id AND l.lot_number LIKE CONCAT(@t,'%'))",
-                "Name" => " AND i.name LIKE CONCAT(@t,'%')",
-                "SerialNo" => " AND EXISTS(SELECT 1 FROM stock_lots l WHERE l.item_id=i.item_id AND l.serial_no LIKE CONCAT(@t,'%'))",
-                _ => " AND (i.name LIKE CONCAT(@t,'%') OR EXISTS(SELECT 1 FROM stock_lots l WHERE l.item_id=i.item_id AND l.lot_number LIKE CONCAT(@t,'%')))"
+                "EAN" => " AND (EXISTS(SELECT 1 FROM item_barcodes ib WHERE ib.ItemId=i.ItemId AND ib.Value=@t)"
+                        + " OR EXISTS(SELECT 1 FROM stock_lots l WHERE l.ItemId=i.ItemId AND l.SerialNo=@t))",
+                "Code" => " AND EXISTS(SELECT 1 FROM stock_lots l WHERE l.ItemId=i.ItemId AND l.LotNumber LIKE CONCAT(@t,'%'))",
+                "Name" => " AND i.Name LIKE CONCAT(@t,'%')",
+                "SerialNo" => " AND EXISTS(SELECT 1 FROM stock_lots l WHERE l.ItemId=i.ItemId AND l.SerialNo LIKE CONCAT(@t,'%'))",
+                _ => " AND (i.Name LIKE CONCAT(@t,'%') OR EXISTS(SELECT 1 FROM stock_lots l WHERE l.ItemId=i.ItemId AND l.LotNumber LIKE CONCAT(@t,'%')))"
             };
         }
-        sql += " GROUP BY i.item_id";
-        if (!includeZeroQty) sql += " HAVING total_qty>0";
-        sql += " ORDER BY i.name;";
+        sql += " GROUP BY i.ItemId";
+        if (!includeZeroQty) sql += " HAVING TotalQty>0";
+        sql += " ORDER BY i.Name;";
 
         using var cmd = new MySqlCommand(sql, cn);
         cmd.Parameters.AddWithValue("@c", companyId);
@@ -266,7 +266,7 @@ public class StockRepository
         var sql = @"SELECT m.DocNo, m.MovedAt,
                            c.CompanyId AS c_id, c.Name AS c_name,
                            s.PartnerId AS s_id, s.Name AS s_name,
-                           u.UserId AS u_id, u.FullName AS u_name,
+                           u.UserId AS u_id, COALESCE(u.FullName, u.Username) AS u_name,
                            i.ItemId AS i_id, i.Name AS i_name, i.Unit AS i_unit,
                            l.LotId AS l_id, l.LotNumber AS l_number,
                            m.Qty, m.Notes, man.Name AS ManufacturerName
@@ -304,7 +304,7 @@ public class StockRepository
 
         var sql = @"SELECT m.DocNo, m.MovedAt,
                            c.CompanyId AS c_id, c.Name AS c_name,
-                           u.UserId AS u_id, u.FullName AS u_name,
+                           u.UserId AS u_id, COALESCE(u.FullName, u.Username) AS u_name,
                            i.ItemId AS i_id, i.Name AS i_name, i.Unit AS i_unit,
                            l.LotId AS l_id, l.LotNumber AS l_number,
                            m.Qty, m.Notes, m.RecipientKind,

@@ -23,6 +23,11 @@ public partial class ReportsView : System.Windows.Controls.UserControl
                 "reports/report1.rdl",
                 VwWarehouseRdlc.Instance.GetByLot);
         }
+        catch (Exception ex)
+        {
+            MessageBox.Show($"Greška pri generiranju izvještaja:\n{ex.Message}", "Greška",
+                MessageBoxButton.OK, MessageBoxImage.Error);
+        }
         finally
         {
             BtnReport1.IsEnabled = true;
@@ -42,6 +47,11 @@ public partial class ReportsView : System.Windows.Controls.UserControl
                 "reports/report2.rdl",
                 VwMovementsRdlc.Instance.GetMovements);
         }
+        catch (Exception ex)
+        {
+            MessageBox.Show($"Greška pri generiranju izvještaja:\n{ex.Message}", "Greška",
+                MessageBoxButton.OK, MessageBoxImage.Error);
+        }
         finally
         {
             BtnReport2.IsEnabled = true;
@@ -60,6 +70,11 @@ public partial class ReportsView : System.Windows.Controls.UserControl
                 "Popis dokumenata",
                 "reports/report3.rdl",
                 VwDocumentsRdlc.Instance.GetDocuments);
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show($"Greška pri generiranju izvještaja:\n{ex.Message}", "Greška",
+                MessageBoxButton.OK, MessageBoxImage.Error);
         }
         finally
         {

@@ -12,7 +12,7 @@ public partial class StockOutDialog : Window
     public StockLotView? Lot { get; set; }
 
     public string ItemName { get; set; } = string.Empty;
-    public MeasureUnit Unit { get; set; } = MeasureUnit.Kolicinska;
+    public MeasureUnit Unit { get; set; } = MeasureUnit.Piece;
 
     public StockOutDialog()
     {
@@ -56,13 +56,14 @@ public partial class StockOutDialog : Window
             {
                 GoodsReceiptId = Lot?.GoodsReceiptId ?? 0,
                 PartnerId = Lot?.Source.PartnerId ?? 0,
-                Quantity = (int)EntryWidget.Quantity,
+                Quantity = EntryWidget.Quantity,
                 Comment = EntryWidget.CommentText,
                 CreatedAt = EntryWidget.MovementDateValue,
             };
 
             var repo = App.Current!.Services.GetRequiredService<StockMovementRepository>();
             var txId = repo.Add(tx);
+            BtnSaveAndIssue.Content = "Već izdata otpremnica";
 
             if (issueNote)
             {

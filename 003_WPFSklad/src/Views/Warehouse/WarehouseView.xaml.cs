@@ -24,7 +24,7 @@ public partial class WarehouseView : System.Windows.Controls.UserControl
         public string ItemCode { get; set; } = string.Empty;
         public string ManufacturerName { get; set; } = string.Empty;
         public string? ThumbPath { get; set; }
-        public MeasureUnit Unit { get; set; } = MeasureUnit.Kolicinska;
+        public MeasureUnit Unit { get; set; } = MeasureUnit.Piece;
         public decimal TotalQty { get; set; }
         public string TotalQtyDisplay { get; set; } = "0";
         public System.Windows.Media.Brush TotalQtyBrush { get; set; } = System.Windows.Media.Brushes.Black;
@@ -37,7 +37,7 @@ public partial class WarehouseView : System.Windows.Controls.UserControl
         public string ItemName { get; set; } = string.Empty;
         public string LotNumber { get; set; } = string.Empty;
         public string SupplierName { get; set; } = string.Empty;
-        public MeasureUnit Unit { get; set; } = MeasureUnit.Kolicinska;
+        public MeasureUnit Unit { get; set; } = MeasureUnit.Piece;
         public decimal UnitPrice { get; set; }
         public int PacksCount { get; set; }
         public int ItemsPerPack { get; set; }
@@ -55,7 +55,7 @@ public partial class WarehouseView : System.Windows.Controls.UserControl
         {
             button_minus.IsEnabled = false;
             button_plus.IsEnabled = false;
-            if (_initialized) return;
+            if (_initialized) { UpdateButtonStates(); return; }
             _initialized = true;
             ReloadData();
         };
