@@ -25,10 +25,10 @@ namespace WPFSklad.Views
             var username = UsernameBox.Text?.Trim() ?? "";
             var pwd = PasswordBox.Password;
             var pwd2 = PasswordConfirmBox.Password;
-            var company = CompanyNameBox.Text?.Trim() ?? "";
+            var companyName = CompanyNameBox.Text?.Trim() ?? "";
 
             if (string.IsNullOrWhiteSpace(username) || string.IsNullOrWhiteSpace(pwd) ||
-                string.IsNullOrWhiteSpace(company))
+                string.IsNullOrWhiteSpace(companyName))
             {
                 ShowError("Потребител, парола и име на компанията са задължителни.");
                 return;
@@ -43,7 +43,7 @@ namespace WPFSklad.Views
                 {
                     Username = username, Password = pwd,
                     FullName = N(FullNameBox.Text), UserEmail = N(UserEmailBox.Text),
-                    CompanyName = company,
+                    CompanyName = companyName,
                     Code = N(CodeBox.Text), Eik = N(EikBox.Text), VatNo = N(VatNoBox.Text),
                     Mol = N(MolBox.Text), Country = N(CountryBox.Text), City = N(CityBox.Text),
                     PostCode = N(PostCodeBox.Text), Address = N(AddressBox.Text),
@@ -51,8 +51,8 @@ namespace WPFSklad.Views
                     Web = N(WebBox.Text), Bank = N(BankBox.Text), Iban = N(IbanBox.Text), Bic = N(BicBox.Text)
                 };
 
-                var (user, company2) = _auth.Register(data);
-                _userCtx.SignIn(user, company2);
+                var (user, company) = _auth.Register(data);
+                _userCtx.SignIn(user, company);
                 DialogResult = true;
             }
             catch (Exception ex)

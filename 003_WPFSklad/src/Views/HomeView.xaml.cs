@@ -17,11 +17,11 @@ public partial class HomeView : System.Windows.Controls.UserControl
 
     private void LoadData()
     {
-        // Itemssold
-        var mors = App.Current!.Services.GetRequiredService<StockRepository>();
+        // Izdavanja danas
+        var stock = App.Current!.Services.GetRequiredService<StockRepository>();
         var companyId = App.Current.Services.GetRequiredService<UserContext>().CompanyId;
-        var paper = mors.GetMovements(companyId, DateTime.Today, DateTime.Today.AddDays(1), Models.StockMovementType.Out, null);
-        TxtItemsSold.Text = paper.Count.ToString();
+        var dispatches = stock.GetMovements(companyId, DateTime.Today, DateTime.Today.AddDays(1), Models.StockMovementType.Out, null);
+        TxtItemsSold.Text = dispatches.Count.ToString();
     }
 
     private void Refresh_Click(object sender, RoutedEventArgs e)
