@@ -7,7 +7,6 @@ using WPFSklad.Views;
 using WPFSklad.Views.Warehouse;
 using WPFSklad.Views.Users;
 using WPFSklad.Views.Reports;
-using WPFSklad.ViewModels;
 using WPFSklad.Views.Partners;
 using WPFSklad.Views.Movements;
 using WPFSklad.Views.Items;
@@ -15,7 +14,6 @@ using WPFSklad.ViewModels.Items;
 using WPFSklad.ViewModels.Users;
 using WPFSklad.ViewModels.Movements;
 using WPFSklad.ViewModels.Partners;
-using Microsoft.Extensions.DependencyInjection;
 using WPFSklad.ViewModels.Warehouse;
 using WPFSklad.ViewModels.Reports;
 

@@ -4,17 +4,10 @@ using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using WPFSklad.Data.Repositories;
-using WPFSklad.Models;
-using System;
-using System.Collections.Generic;
-using System.Net.Http;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media;
 using Microsoft.Extensions.DependencyInjection;
 using WPFSklad.Data.Repositories;
 using WPFSklad.Models;
+using WPFSklad.Services;
 
 namespace WPFSklad.Views.Movements;
 
@@ -56,8 +49,8 @@ public partial class MovementsView : UserControl
     private void LoadData()
     {
         var services = App.Current!.Services;
-        var files = services.GetRequiredService<WPFSklad.Services.FileService>();
-        var companyId = services.GetRequiredService<WPFSklad.Services.UserContext>().CompanyId;
+        var files = services.GetRequiredService<FileService>();
+        var companyId = services.GetRequiredService<UserContext>().CompanyId;
         var movements = services.GetRequiredService<StockRepository>().GetMovements(companyId, null, null, null, null);
 
         DaysList.ItemsSource = movements
