@@ -24,7 +24,7 @@ public class ItemRepository
     public IReadOnlyList<Item> Search(int companyId, string term)
     {
         using var ctx = new AppDbContext();
-        var q = ctx.Items.Where(i => i.CompanyId == companyId).AsQueryable();
+        var q = ctx.Items.Where(i => i.CompanyId == companyId);
         var t = (term ?? "").Trim().ToLower();
         if (t.Length > 0)
             q = q.Where(i => i.Code!.ToLower().Contains(t)

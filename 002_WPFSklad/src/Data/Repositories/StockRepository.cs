@@ -84,8 +84,7 @@ public class StockRepository
     {
         using var ctx = _factory.CreateDbContext();
         var q = ctx.StockMovements.AsNoTracking()
-            .Where(m => m.CompanyId == companyId)
-            .AsQueryable();
+            .Where(m => m.CompanyId == companyId);
 
         if (fromInclusive != null) q = q.Where(m => m.MovedAt >= fromInclusive.Value);
         if (toExclusive != null)   q = q.Where(m => m.MovedAt < toExclusive.Value);
@@ -115,12 +114,12 @@ public class StockRepository
             Qty = m.Qty,
             DocNo = m.DocNo,
             RecipientKind = m.RecipientKind,
-            CounterpartyName = m.RecipientKind == WPFSklad.Models.RecipientKind.PrivatePerson
+            CounterpartyName = m.RecipientKind == RecipientKind.PrivatePerson
                 ? (m.PrivatePerson != null ? m.PrivatePerson.FullName : null)
                 : (m.Partner != null ? m.Partner.Name : null),
-            CounterpartyKindDisplay = m.RecipientKind == WPFSklad.Models.RecipientKind.PrivatePerson
+            CounterpartyKindDisplay = m.RecipientKind == RecipientKind.PrivatePerson
                 ? "Частно лице"
-                : (m.RecipientKind == WPFSklad.Models.RecipientKind.Partner ? "Партньор" : null),
+                : (m.RecipientKind == RecipientKind.Partner ? "Партньор" : null),
             UserName = m.User.FullName ?? m.User.Username,
             Notes = m.Notes
         }).ToList();
