@@ -3,7 +3,7 @@ using WPFSklad.Models;
 namespace WPFSklad.Data.Repositories;
 
 /// <summary>
-/// Uniforman pregled dispatch napomene.
+/// Експедиционна бележка — детайли на едно изписване.
 /// </summary>
 public class DispatchNoteView
 {

@@ -4,7 +4,7 @@ using WPFSklad.Models;
 namespace WPFSklad.Data.Repositories;
 
 /// <summary>
-/// Read + write model for the tree panel (View 1).
+/// Read + write model for the tree panel.
 /// Each tree node = one Item; child rows = StockLots.
 /// </summary>
 public class StockTreeItem
